@@ -1,0 +1,173 @@
+// The start: does Unity's part (scenes, frame loop, clicks) around the game's scripts, with the game
+// server stand-in in process. Commands on standard input: click <path>, type <path> <text>, back,
+// wait <seconds>, quit.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+	public const float FrameTime = 1f / 30f;
+
+	public static int Main(string[] args)
+	{
+		Gateway.Server server = new Gateway.Server();
+		server.Start();
+		Scenes.Register();
+		EngineHost.LoadScene("Accueil");
+		Settle(0.5f);
+		Console.WriteLine(Screen());
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line == string.Empty || line.StartsWith("#")) continue;
+			if (line == "quit") break;
+			Console.WriteLine("> " + line);
+			string error = Run(line);
+			if (error != null) Console.WriteLine(error);
+			Console.WriteLine(Screen());
+		}
+		server.Stop();
+		return 0;
+	}
+
+	// Runs one command, then frames until the server calls it started are answered.
+	public static string Run(string line)
+	{
+		string[] parts = line.Split(new[] { ' ' }, 3);
+		string error = null;
+		float wait = 0.5f;
+		switch (parts[0])
+		{
+			case "click":
+				error = Click(line.Substring(6).Trim());
+				break;
+			case "type":
+				error = Type(parts[1], parts.Length > 2 ? parts[2] : string.Empty);
+				break;
+			case "back":
+				EngineHost.PressKey(KeyCode.Escape);
+				break;
+			case "wait":
+				wait = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+				break;
+			default:
+				error = "unknown command: " + parts[0];
+				break;
+		}
+		Settle(wait);
+		return error;
+	}
+
+	// Frames for the given game time, then on until no server call is pending (10 s at most).
+	public static void Settle(float seconds)
+	{
+		for (float t = 0; t < seconds; t += FrameTime) EngineHost.Frame(FrameTime);
+		DateTime end = DateTime.Now.AddSeconds(10);
+		int quiet = 0;
+		while (quiet < 3 && DateTime.Now < end)
+		{
+			if (EngineHost.PendingRequests > 0)
+			{
+				quiet = 0;
+				Thread.Sleep(5);
+			}
+			else quiet++;
+			EngineHost.Frame(FrameTime);
+		}
+	}
+
+	public static GameObject FindPath(string path)
+	{
+		foreach (GameObject root in EngineHost.Roots)
+		{
+			if (root.name == path) return root;
+			if (path.StartsWith(root.name + "/"))
+			{
+				Transform t = root.transform.Find(path.Substring(root.name.Length + 1));
+				if (t != null) return t.gameObject;
+			}
+		}
+		return null;
+	}
+
+	static string Click(string path)
+	{
+		GameObject go = FindPath(path);
+		if (go == null)
+		{
+			if (!EngineHost.GuiLabels.Contains(path)) return "nothing at " + path;
+			EngineHost.ClickGui(path);
+			return null;
+		}
+		if (!go.activeInHierarchy) return path + " is not active";
+		Button b = go.GetComponent<Button>();
+		if (b == null) return path + " is not a button";
+		b.onClick.Invoke();
+		return null;
+	}
+
+	static string Type(string path, string text)
+	{
+		GameObject go = FindPath(path);
+		InputField field = go == null ? null : go.GetComponent<InputField>();
+		if (field == null) return path + " is not an input field";
+		field.text = text;
+		Text shown = go.transform.Find("Text").GetComponent<Text>();
+		shown.text = text;
+		return null;
+	}
+
+	static string PathOf(Transform t)
+	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	// A panel parked off screen by its TweenUIPosition is not seen.
+	static bool Seen(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			TweenUIPosition tw = t.GetComponent<TweenUIPosition>();
+			if (tw != null && t.localPosition != tw.To) return false;
+		}
+		return true;
+	}
+
+	static void Walk(Transform t, Action<Transform> visit)
+	{
+		if (!t.gameObject.activeSelf) return;
+		visit(t);
+		foreach (Transform child in t) Walk(child, visit);
+	}
+
+	// What is on screen: texts, sprite layers, sounds playing, URLs opened, GUI labels.
+	public static string Screen()
+	{
+		List<string> lines = new List<string> { "--- " + EngineHost.CurrentScene + ", t=" + Time.time.ToString("0.0") + "s" };
+		List<string> layers = new List<string>();
+		List<string> sounds = new List<string>();
+		foreach (GameObject root in EngineHost.Roots.ToList())
+		{
+			Walk(root.transform, t =>
+			{
+				Text text = t.GetComponent<Text>();
+				if (text != null && text.text != string.Empty && Seen(t)) lines.Add(PathOf(t) + ": " + text.text.Replace("\n", " / "));
+				SpriteRenderer sprite = t.GetComponent<SpriteRenderer>();
+				if (sprite != null && sprite.sprite != null) layers.Add(PathOf(t));
+				AudioSource audio = t.GetComponent<AudioSource>();
+				if (audio != null && audio.isPlaying && audio.clip != null) sounds.Add(t.name + "(" + audio.clip.name + ")");
+			});
+		}
+		if (layers.Count > 0) lines.Add("layers: " + string.Join(" ", layers));
+		if (sounds.Count > 0) lines.Add("sounds: " + string.Join(" ", sounds) + (AudioListener.pause ? " (paused)" : string.Empty));
+		foreach (string url in Application.OpenedURLs) lines.Add("url: " + url);
+		Application.OpenedURLs.Clear();
+		foreach (string label in EngineHost.GuiLabels) lines.Add("gui: " + label);
+		return string.Join(Environment.NewLine, lines);
+	}
+}

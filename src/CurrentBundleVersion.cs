@@ -1,0 +1,4 @@
+public static class CurrentBundleVersion
+{
+	public static string shortVersion = "1.0";
+}

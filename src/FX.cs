@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FX
+{
+	public static void Vibrate()
+	{
+		Handheld.Vibrate();
+	}
+}

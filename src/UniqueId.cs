@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UniqueId
+{
+	public static string GetUniqueId()
+	{
+		return SystemInfo.deviceUniqueIdentifier;
+	}
+}
