@@ -26,7 +26,7 @@ public class Actu : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-
+        GetActu();
     }
 
 

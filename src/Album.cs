@@ -259,9 +259,7 @@ public class Album : MonoBehaviour {
 
 		GetWWWCrypt AW = GetWWWCrypt.GetInstance();
 		SortedDictionary<string, string> parameters = new SortedDictionary<string, string>();
-		GetWWWCrypt.CallbackEventHandler CallbackSuccess = delegate(SortedDictionary<string, string> SD2) {
-			return;
-		};
+		GetWWWCrypt.CallbackEventHandler CallbackSuccess = CallbackGetImageGain;
 		GetWWWCrypt.CallbackEventErrorHandler CallbackError = delegate() {
 			return;
 		};

@@ -91,6 +91,8 @@ public class Config : MonoBehaviour
 
 	void Start()
 	{
+		CheckVersion();
+		GetAbBanque();
 	}
     
 	#region ab_banque

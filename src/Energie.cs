@@ -18,6 +18,7 @@ public class Energie : MonoBehaviour
 
     private i18n Translator;
     public string urlSpendEnergie="gateway.php?action=histoire_spendenergie";
+    public string urlGetEnergie="gateway.php?action=energie_get";
 
     private Energie()
     {
@@ -46,7 +47,10 @@ public class Energie : MonoBehaviour
     }
     private void LoadNRJ()
     {
-
+        GetWWWCrypt.GetInstance().POST(urlGetEnergie, new SortedDictionary<string, string>(), (SortedDictionary<string, string> SD2) =>
+        {
+            DisplayNRJ(int.Parse(SD2["energie"]), int.Parse(SD2["energie_bonus"]));
+        }, () => { });
     }
     public delegate void CallbackEventHandler(SortedDictionary<string, string> post);
     /// <summary>
@@ -78,6 +82,7 @@ public class Energie : MonoBehaviour
             if (SD2["ok"] == "1")
             {
                 // Utiliser les donnees de la reponse pour modifier la nrj
+                DisplayNRJ(int.Parse(SD2["energie"]), int.Parse(SD2["energie_bonus"]));
                 C.Invoke(SD2);
             }
             else

@@ -194,7 +194,7 @@ public class HistoireGoogleFU : MonoBehaviour
 
 		H = new HistoireDB();
 		LoadTokens();
-
+		StartCoroutine(WaitAndLoadNextScreen(0.5f));
 	}
 
     IEnumerator WaitAndLoadNextScreen(float waitTime)
@@ -425,13 +425,13 @@ public class HistoireGoogleFU : MonoBehaviour
 
         CallbackLoadAndPlayScreen(choix, json);
 
-        // Influence is added after loading, but ecran now holds the new row, so the new screen's
-        // _INFLUENCE and _CHAPITRE are what get stored.
-        if (ecran._INFLUENCE != 0)
+        // Influence is added after loading, from previousEcran: the row the player acted on (the
+        // chosen answer), not the new screen.
+        if (previousEcran._INFLUENCE != 0)
         {
-            int newInfluence = MyPlayerPrefs.GetInt("influence_" + histoire + "_chapitre_" + ecran._CHAPITRE, 0);
-            newInfluence += ecran._INFLUENCE;
-            MyPlayerPrefs.SetInt("influence_" + histoire + "_chapitre_" + ecran._CHAPITRE, newInfluence);
+            int newInfluence = MyPlayerPrefs.GetInt("influence_" + histoire + "_chapitre_" + previousEcran._CHAPITRE, 0);
+            newInfluence += previousEcran._INFLUENCE;
+            MyPlayerPrefs.SetInt("influence_" + histoire + "_chapitre_" + previousEcran._CHAPITRE, newInfluence);
         }
 
         StartCoroutine(GainImage(ecran));
@@ -591,9 +591,8 @@ public class HistoireGoogleFU : MonoBehaviour
         for (int i = 0; i < QTEList.Count; i++)
         {
             QTE tmpQTE = QTEList[i];
-            // This test does not check tapped, so a tap goes to the first live QTE in list order,
-            // even one already tapped, when windows overlap.
-            if (tmpQTE._DELAY <= timeInScreen && tmpQTE._DELAY + tmpQTE._DURATION >= timeInScreen)
+            // A tap goes to the first live QTE not yet tapped, the one Update shows.
+            if (!tmpQTE.tapped && tmpQTE._DELAY <= timeInScreen && tmpQTE._DELAY + tmpQTE._DURATION >= timeInScreen)
             {
                 tmpQTE.tapped = true;
 				Config.GetInstance().QTEBtn.SetActive(false);
@@ -798,7 +797,7 @@ public class HistoireGoogleFU : MonoBehaviour
 
 	void LoadTokens() {
 		LoadTokens_local();
-
+		Token.GetAll(CallbackLoadTokens);
 
 	}
 

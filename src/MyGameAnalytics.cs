@@ -35,6 +35,7 @@ public class MyGameAnalytics : MonoBehaviour
 
     public void LogScreen(string screenName)
     {
+        googleAnalytics.LogScreen(screenName);
     }
 
     public static void TrackPurchase(string name, string currency, float amount)
@@ -47,8 +48,8 @@ public class MyGameAnalytics : MonoBehaviour
             amountInt = (int)(amount * 100f);
         }
 
-        // The integer division by 100 drops the fraction. For example, 499 / 100 reports 4.
-        UnityAnalytics.Transaction(name, amountInt / 100, currency);
+        // Divided as a decimal, so 499 reports 4.99.
+        UnityAnalytics.Transaction(name, amountInt / 100m, currency);
         // Each transaction gets a unique id built from the device id and a fresh GUID.
         GetInstance().googleAnalytics.LogTransaction(UniqueId.GetUniqueId() + "_" + System.Guid.NewGuid().ToString("N"), name, amount, 0, 0, currency);
     }

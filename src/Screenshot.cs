@@ -86,9 +86,7 @@ public class Screenshot : MonoBehaviour {
      */
     public void HideGO()
     {
-        // Starts at index 2, so the first two ToHide entries stay visible in the capture.
-        // ShowAfterHideGO still reactivates them.
-        for (int i = 2; i < ToHide.Length; i++)
+        for (int i = 0; i < ToHide.Length; i++)
         {
             ToHide[i].SetActive(false);
         }

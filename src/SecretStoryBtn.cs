@@ -54,6 +54,8 @@ public class SecretStoryBtn : MonoBehaviour {
 
 	
 	private IEnumerator LoadSecretStory() {
+		MyPlayerPrefs.SetInt("chapitre-" + histoireFile, 1);
+		HistoireGoogleFU.GetInstance().ClickOnLongStory(int.Parse(histoireFile));
 		yield break;
 	}
 	
