@@ -18,7 +18,7 @@ public static class Program
 		server.Start();
 		Scenes.Register();
 		EngineHost.LoadScene("Accueil");
-		Settle(0.5f);
+		Settle(1f);
 		Console.WriteLine(Screen());
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -81,18 +81,20 @@ public static class Program
 		}
 	}
 
+	// A path of names; "name#2" is the second child of that name (copies of a prefab share one).
 	public static GameObject FindPath(string path)
 	{
-		foreach (GameObject root in EngineHost.Roots)
+		IEnumerable<Transform> level = EngineHost.Roots.Select(r => r.transform);
+		Transform found = null;
+		foreach (string part in path.Split('/'))
 		{
-			if (root.name == path) return root;
-			if (path.StartsWith(root.name + "/"))
-			{
-				Transform t = root.transform.Find(path.Substring(root.name.Length + 1));
-				if (t != null) return t.gameObject;
-			}
+			string[] nameAndIndex = part.Split('#');
+			int index = nameAndIndex.Length > 1 ? int.Parse(nameAndIndex[1]) : 1;
+			found = level.Where(t => t.name == nameAndIndex[0]).Skip(index - 1).FirstOrDefault();
+			if (found == null) return null;
+			level = found.Cast<Transform>();
 		}
-		return null;
+		return found.gameObject;
 	}
 
 	static string Click(string path)
@@ -104,9 +106,9 @@ public static class Program
 			EngineHost.ClickGui(path);
 			return null;
 		}
-		if (!go.activeInHierarchy) return path + " is not active";
+		if (!go.activeInHierarchy || !Seen(go.transform)) return path + " is not on screen";
 		Button b = go.GetComponent<Button>();
-		if (b == null) return path + " is not a button";
+		if (b == null || !b.interactable) return path + " is not a button that can be clicked";
 		b.onClick.Invoke();
 		return null;
 	}
@@ -124,7 +126,9 @@ public static class Program
 
 	static string PathOf(Transform t)
 	{
-		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		if (t.parent == null) return t.name;
+		int index = t.parent.Cast<Transform>().TakeWhile(c => c != t).Count(c => c.name == t.name) + 1;
+		return PathOf(t.parent) + "/" + t.name + (index > 1 ? "#" + index : string.Empty);
 	}
 
 	// A panel parked off screen by its TweenUIPosition is not seen.
@@ -157,6 +161,9 @@ public static class Program
 			{
 				Text text = t.GetComponent<Text>();
 				if (text != null && text.text != string.Empty && Seen(t)) lines.Add(PathOf(t) + ": " + text.text.Replace("\n", " / "));
+				Image image = t.GetComponent<Image>();
+				if (image != null && image.sprite != null && Seen(t)) lines.Add(PathOf(t) + ": [" + (image.sprite.name != string.Empty ? image.sprite.name : image.sprite.texture.width + "x" + image.sprite.texture.height) + "]");
+				if (t.name == "Fader" && image.color.a > 0) lines.Add("fade: " + Mathf.RoundToInt(image.color.a * 100) + "% black");
 				SpriteRenderer sprite = t.GetComponent<SpriteRenderer>();
 				if (sprite != null && sprite.sprite != null) layers.Add(PathOf(t));
 				AudioSource audio = t.GetComponent<AudioSource>();
@@ -165,8 +172,10 @@ public static class Program
 		}
 		if (layers.Count > 0) lines.Add("layers: " + string.Join(" ", layers));
 		if (sounds.Count > 0) lines.Add("sounds: " + string.Join(" ", sounds) + (AudioListener.pause ? " (paused)" : string.Empty));
-		foreach (string url in Application.OpenedURLs) lines.Add("url: " + url);
-		Application.OpenedURLs.Clear();
+		foreach (KeyValuePair<int, Prime31.AndroidNotificationConfiguration> n in Prime31.EtceteraAndroid.Scheduled)
+			lines.Add("notification #" + n.Key + " in " + n.Value.secondsFromNow + " s: " + n.Value.subtitle + (n.Value.isGroupSummary ? " (summary)" : string.Empty));
+		foreach (string share in Prime31.EtceteraAndroid.Shared) lines.Add("share: " + share);
+		Prime31.EtceteraAndroid.Shared.Clear();
 		foreach (string label in EngineHost.GuiLabels) lines.Add("gui: " + label);
 		return string.Join(Environment.NewLine, lines);
 	}

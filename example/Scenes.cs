@@ -94,6 +94,10 @@ public static class Scenes
 		LoadTextureFromStreamingAssets pic = Add<LoadTextureFromStreamingAssets>("Picture");
 		pic.gameObject.AddComponent<SpriteRenderer>();
 		pic.fileName = "picture.png";
+		GameObject moreApps = Popup("UI/PanelMoreApps");
+		MoreApps more = Go("UI/PanelMoreApps/Icon", typeof(Image), typeof(MoreApps)).GetComponent<MoreApps>();
+		Btn("UI/PanelMoreApps/Icon", more, "OpenUrl");
+		Btn("UI/PanelMoreApps/CloseBtn", moreApps.GetComponent<TweenUIPosition>(), "PlayReverse");
 		Go("Push", typeof(MyParse_push), typeof(MyOneSignal));
 		Go("OBB", typeof(MyOBB));
 		Activate();
@@ -114,15 +118,17 @@ public static class Scenes
 		HistoireGoogleFU h = histoireGO.AddComponent<HistoireGoogleFU>();
 		ChangeChapitre changeChapitre = histoireGO.AddComponent<ChangeChapitre>();
 		Energie energie = histoireGO.AddComponent<Energie>();
-		config.QTEBtn = Btn("UI/QTEBtn", null, null);
+		config.QTEBtn = Btn("UI/QTEBtn", h, "TapOnQTE");
 		Label("UI/QTEBtn/Text", "");
 		config.QTEBtn.AddComponent<RectTransform>();
 		config.QTEBtn.SetActive(false);
 		config.timerBar = Go("UI/TimerBar");
 		Go("UI/TimerBar/fill", typeof(TweenUIScale));
+		Label("UI/TimerBar/Text", "TEMPS");
 		config.timerBar.SetActive(false);
 		config.timerRedScreen = Go("UI/TimerRedScreen", typeof(Image), typeof(TweenUIRedAlpha));
 		Go("UI/TimerRedScreen/fill", typeof(TweenUIScale));
+		Label("UI/TimerRedScreen/Text", "VITE !");
 		config.timerRedScreen.SetActive(false);
 		config.ViralPic = Label("UI/ViralPic/Text", "#otome");
 		config.ViralPic = config.ViralPic.transform.parent.gameObject;
@@ -162,11 +168,12 @@ public static class Scenes
 		Label("UI/InterfaceGUI/PnjInput/InputField/Text", "");
 		Btn("UI/InterfaceGUI/PnjInput/SubmitBtn", h, "SubmitInputPnjTexte");
 		Label("UI/InterfaceGUI/PnjInput/SubmitBtn/Text", "OK");
+		Btn("UI/InterfaceGUI/PnjViral", h, "ClickOnPnjTexte");
 		Label("UI/InterfaceGUI/PnjViral/Text", "");
 		Label("UI/InterfaceGUI/PnjTime/Text", "");
-		Go("UI/InterfaceGUI/PnjTime/ChronoBtn", typeof(Button));
+		Btn("UI/InterfaceGUI/PnjTime/ChronoBtn", h, "ClickOnPnjTexte").GetComponent<Button>().interactable = false;
 		Go("UI/InterfaceGUI/PnjTime/ChronoBtn/Text", typeof(Text), typeof(TimeConsumingChrono));
-		Go("UI/InterfaceGUI/PnjTime/FilleulBtn", typeof(Button));
+		Btn("UI/InterfaceGUI/PnjTime/FilleulBtn", h, "ClickOnPnjTexte").GetComponent<Button>().interactable = false;
 		Go("UI/InterfaceGUI/PnjTime/FilleulBtn/Text", typeof(Text), typeof(TimeConsumingFilleul));
 		foreach (string p in new[] { "PnjChoix", "PnjTexte", "PnjInput", "PnjViral", "PnjTime" })
 			Go("UI/InterfaceGUI/" + p).SetActive(false);
@@ -232,6 +239,7 @@ public static class Scenes
 		h.PopupLongueConfirmGO = Popup("UI/PanelLongueConfirm", typeof(LongStory));
 		LongStoryExpli expli = h.PopupLongueGO.GetComponent<LongStoryExpli>();
 		expli.expliGO = Label("UI/PanelLongue/Expli", "");
+		expli.expliGO.AddComponent<MyLocalize>().key = "HISTOIRE_LONGUE_EXPLI_1";
 		expli.expliConfirm = h.PopupLongueConfirmGO;
 		Btn("UI/PanelLongue/NextBtn", expli, "OnClick");
 		LongStory longStory = h.PopupLongueConfirmGO.GetComponent<LongStory>();
@@ -250,8 +258,8 @@ public static class Scenes
 		menu.NavigationNextOpen = Go("UI/Menu/AlbumBtn");
 		menu.NavigationNextClose = Go("UI/EnergieBtn");
 		Album album = Add<Album>("UI/PanelAlbumPopup");
-		Popup("UI/PanelAlbumPopup");
 		Btn("UI/Menu/AlbumBtn", album, "ToggleAlbum");
+		Btn("UI/Menu/AlbumBtn", Popup("UI/PanelAlbumPopup").GetComponent<TweenUIPosition>(), "PlayForward");
 		Label("UI/Menu/AlbumBtn/Text", "ALBUM");
 		Btn("UI/Menu/ChaptersBtn", changeChapitre, "Open");
 		Label("UI/Menu/ChaptersBtn/Text", "CHAPITRES");
@@ -260,6 +268,7 @@ public static class Scenes
 		Label("UI/Menu/SupportBtn/Text", "SUPPORT");
 		Screenshot screenshot = Add<Screenshot>("Screenshot");
 		Btn("UI/Menu/ScreenshotBtn", screenshot, "Execute", "");
+		Btn("UI/Menu/ScreenshotBtn", Add<MyGPGS>("GPGS"), "ProgressScreenshot");
 		Label("UI/Menu/ScreenshotBtn/Text", "PARTAGER");
 		SoundMute mute = Go("UI/Menu/SoundBtn", typeof(Image), typeof(SoundMute)).GetComponent<SoundMute>();
 		mute.sound_on = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
@@ -302,6 +311,7 @@ public static class Scenes
 
 		// Chapters
 		changeChapitre.ChapitrePopup = Popup("UI/PanelChapitrePopup");
+		Btn("UI/Menu/ChaptersBtn", changeChapitre.ChapitrePopup.GetComponent<TweenUIPosition>(), "PlayForward");
 		Btn("UI/PanelChapitrePopup/CloseBtn", changeChapitre, "Close");
 		Go("UI/PanelChapitrePopup/ScrollView/VLG");
 		changeChapitre.prefabChoixChapitreBtn = Go("Prefabs/ChapitreBtn", typeof(ChangeChapitreBtn));
@@ -336,15 +346,14 @@ public static class Scenes
 		Label("Prefabs/Question/Question", "");
 		Btn("Prefabs/Question/Btn", support.prefabChoixQuestion.GetComponent<SupportViewReponse>(), "OnClick");
 
-		// More apps
-		GameObject moreApps = Popup("UI/PanelMoreApps");
-		MoreApps more = Go("UI/PanelMoreApps/Icon", typeof(Image), typeof(MoreApps)).GetComponent<MoreApps>();
-		Btn("UI/PanelMoreApps/Icon", more, "OpenUrl");
-		Btn("UI/PanelMoreApps/CloseBtn", moreApps.GetComponent<TweenUIPosition>(), "PlayReverse");
-
 		screenshot.ToHide = new[] { Go("UI/MenuBtn"), Go("UI/EnergieBtn"), Go("UI/Menu"), Go("UI/InterfaceGUI") };
-		Go("GPGS", typeof(MyGPGS));
-		Go("Notifications", typeof(LocalNotification));
+		// Reminders, as the game schedules them when the player leaves.
+		LocalNotification notifications = Add<LocalNotification>("Notifications");
+		Btn("UI/Menu/NotifBtn", notifications, "LocalShedule", 3600, "Gabriel t'attend !", true, 1);
+		Btn("UI/Menu/NotifBtn", notifications, "LocalSheduleGroup", 3600, "Reviens vite", true, 1);
+		Label("UI/Menu/NotifBtn/Text", "RAPPEL");
+		Btn("UI/Menu/CancelNotifBtn", notifications, "CancelNotification", 1);
+		Label("UI/Menu/CancelNotifBtn/Text", "ANNULER RAPPEL");
 		Go("UI/Menu/RotateIcon", typeof(Image), typeof(TweenUIRotate), typeof(ScreenshotHideOnAndroid6));
 		Activate();
 	}

@@ -314,7 +314,7 @@ namespace UnityEngine
             if (methodCache.TryGetValue((type, name), out var found)) return found;
             var list = new List<MethodInfo>();
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
-                list.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                list.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .Where(m => m.Name == name && !m.IsGenericMethodDefinition));
             return methodCache[(type, name)] = list.ToArray();
         }
