@@ -63,13 +63,14 @@ public static class Program
 		return error;
 	}
 
-	// Frames for the given game time, then on until no server call is pending (10 s at most).
+	// Frames for the given game time, then on until no server call is pending and what a reply
+	// slid in is in place (10 s at most).
 	public static void Settle(float seconds)
 	{
 		for (float t = 0; t < seconds; t += FrameTime) EngineHost.Frame(FrameTime);
 		DateTime end = DateTime.Now.AddSeconds(10);
 		int quiet = 0;
-		while (quiet < 3 && DateTime.Now < end)
+		while (quiet < 12 && DateTime.Now < end)
 		{
 			if (EngineHost.PendingRequests > 0)
 			{

@@ -267,6 +267,8 @@ public static class Scenes
 		Btn("UI/Menu/SupportBtn", support, "Open");
 		Label("UI/Menu/SupportBtn/Text", "SUPPORT");
 		Screenshot screenshot = Add<Screenshot>("Screenshot");
+		Btn("UI/PanelGainImage/ShareBtn", screenshot, "Execute", "");
+		Label("UI/PanelGainImage/ShareBtn/Text", "PARTAGER");
 		Btn("UI/Menu/ScreenshotBtn", screenshot, "Execute", "");
 		Btn("UI/Menu/ScreenshotBtn", Add<MyGPGS>("GPGS"), "ProgressScreenshot");
 		Label("UI/Menu/ScreenshotBtn/Text", "PARTAGER");

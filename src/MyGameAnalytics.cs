@@ -45,7 +45,7 @@ public class MyGameAnalytics : MonoBehaviour
         int amountInt = (int)amount;
         if (amountInt != amount)
         {
-            amountInt = (int)(amount * 100f);
+            amountInt = Mathf.RoundToInt(amount * 100f);
         }
 
         // Divided as a decimal, so 499 reports 4.99.

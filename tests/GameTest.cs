@@ -31,6 +31,7 @@ public abstract class GameTest : IDisposable
 	static void Clean()
 	{
 		EngineHost.Reset();
+		Messenger.Cleanup();
 		PlayerPrefs.DeleteAll();
 		MyPlayerPrefs.KeyList.Clear();
 		Server.Reset();
