@@ -157,6 +157,14 @@ public class StoryJobsTests : GameTest
 		Tap();
 		Assert.Contains("UI/PanelAlert/Text: Fin de l'histoire pour le moment", Screen());
 		Assert.Equal(3, Me.Phrase);
+
+		// a new chapter past ChapitreMax: the same alert, no spend
+		LoadAt(1, 2, 7);
+		Config.GetInstance().ChapitreMax = 1;
+		Tap();
+		Tap();
+		Assert.Contains("UI/PanelAlert/Text: Fin de l'histoire pour le moment", Screen());
+		Assert.Equal(1, Me.Chapitre);
 	}
 
 	[Fact]
