@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Offre "early bird" : un pack d'energie propose tant que le compte a rebours court.
-/// Enfants : "Text" (le pack) et "Timer" (le temps restant).
+/// Enfant "Text" : le pack ; le temps restant est affiche par le TimerText de la fenetre.
 /// </summary>
 public class Earlybird : MonoBehaviour
 {
@@ -16,10 +16,6 @@ public class Earlybird : MonoBehaviour
 		if (secondesAvantFin > 0)
 		{
 			secondesAvantFin = Mathf.Max(0f, secondesAvantFin - Time.deltaTime);
-			if (ouvert)
-			{
-				AfficherTemps();
-			}
 		}
 	}
 
@@ -30,8 +26,6 @@ public class Earlybird : MonoBehaviour
 		{
 			pack.GetComponent<Text>().text = Config.GetInstance().BanquePalierEnergieEarlybird + " " + i18n.GetInstance().getTranslation("ENERGIE");
 		}
-		AfficherTemps();
-
 		GetComponent<TweenUIPosition>().PlayForward();
 		if (!ouvert)
 		{
@@ -50,14 +44,5 @@ public class Earlybird : MonoBehaviour
 		GetComponent<TweenUIPosition>().PlayReverse();
 		BackButton.GetInstance().Unregister(Close);
 		ouvert = false;
-	}
-
-	void AfficherTemps()
-	{
-		Transform timer = transform.Find("Timer");
-		if (timer != null)
-		{
-			timer.GetComponent<Text>().text = ReadableTime.SecondesToReadableTime(secondesAvantFin);
-		}
 	}
 }

@@ -17,7 +17,6 @@ namespace Facebook.Unity
         public static List<string> LoggedEvents = new List<string>();
         public static List<Dictionary<string, object>> LoggedParameters = new List<Dictionary<string, object>>();
 
-        public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -371,11 +370,9 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly Stopwatch clock = Stopwatch.StartNew();
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     }
 
     public enum KeyCode
@@ -468,7 +465,6 @@ namespace UnityEngine
         public static void Log(object message) => Write("log", message);
         public static void LogWarning(object message) => Write("warning", message);
         public static void LogError(object message) => Write("error", message);
-        public static void LogException(Exception exception) => Write("error", exception);
     }
 
     public static class GUI
@@ -494,7 +490,6 @@ namespace UnityEngine
         sealed class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -518,19 +513,16 @@ namespace UnityEngine
         static void Remove(string key)
         {
             Data.ints.Remove(key);
-            store.floats.Remove(key);
             store.strings.Remove(key);
         }
 
         public static void SetInt(string key, int value) { Remove(key); store.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); store.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); store.strings[key] = value ?? string.Empty; Save(); }
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key);
+        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || store.strings.ContainsKey(key);
         public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { Data.ints.Clear(); store.floats.Clear(); store.strings.Clear(); Save(); }
+        public static void DeleteAll() { Data.ints.Clear(); store.strings.Clear(); Save(); }
 
         public static void Save()
         {

@@ -322,7 +322,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
 
         // Unity picks the camera tagged MainCamera; tags are not kept here, so the first active camera.
         public static Camera main

@@ -212,7 +212,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) EngineHost.Refresh(mb);
             }
         }
-        public bool isActiveAndEnabled => _enabled && gameObject != null && gameObject.activeInHierarchy;
     }
 
     public class Transform : Component, IEnumerable

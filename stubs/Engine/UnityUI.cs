@@ -25,7 +25,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         // Like Unity: removes the listeners added from code, not the scene wiring.
-        public void RemoveAllListeners() => calls.Clear();
 
         // Scene wiring (what Unity's inspector stores): a method by name on an Object, with fixed arguments.
         public void AddPersistentListener(Object target, string method, params object[] args)
@@ -158,13 +157,5 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public abstract class LayoutGroup : UIBehaviour { }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing { get; set; }
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class HorizontalLayoutGroup : UIBehaviour { }
 }
