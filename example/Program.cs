@@ -1,11 +1,12 @@
 // The start: does Unity's part (scenes, frame loop, clicks) around the game's scripts, with the game
 // server stand-in in process. Commands on standard input: click <path>, type <path> <text>, back,
-// wait <seconds>, quit.
+// pause, resume, wait <seconds>, quit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.Cloud.Analytics;
 using UnityEngine.UI;
 
 public static class Program
@@ -51,6 +52,10 @@ public static class Program
 				break;
 			case "back":
 				EngineHost.PressKey(KeyCode.Escape);
+				break;
+			case "pause":
+			case "resume":
+				EngineHost.Pause(parts[0] == "pause");
 				break;
 			case "wait":
 				wait = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
@@ -177,6 +182,12 @@ public static class Program
 			lines.Add("notification #" + n.Key + " in " + n.Value.secondsFromNow + " s: " + n.Value.subtitle + (n.Value.isGroupSummary ? " (summary)" : string.Empty));
 		foreach (string share in Prime31.EtceteraAndroid.Shared) lines.Add("share: " + share);
 		Prime31.EtceteraAndroid.Shared.Clear();
+		foreach (string screen in GoogleAnalyticsV4.Screens) lines.Add("analytics: screen " + screen);
+		foreach (string analytics in UnityAnalytics.CustomEvents) lines.Add("analytics: " + analytics);
+		foreach (string purchase in UnityAnalytics.Transactions) lines.Add("analytics: purchase " + purchase);
+		GoogleAnalyticsV4.Screens.Clear();
+		UnityAnalytics.CustomEvents.Clear();
+		UnityAnalytics.Transactions.Clear();
 		foreach (string label in EngineHost.GuiLabels) lines.Add("gui: " + label);
 		return string.Join(Environment.NewLine, lines);
 	}

@@ -74,6 +74,18 @@ public static class Scenes
 		return go;
 	}
 
+	// The Yes / No popup, in both scenes: Config's version check runs in each.
+	static GameObject ConfirmPopup()
+	{
+		GameObject confirm = Popup("UI/PanelConfirm", typeof(Confirm));
+		Label("UI/PanelConfirm/Text", "");
+		Btn("UI/PanelConfirm/YesBtn", confirm.GetComponent<Confirm>(), "OnClickYes");
+		Label("UI/PanelConfirm/YesBtn/Text", "OUI");
+		Btn("UI/PanelConfirm/NoBtn", confirm.GetComponent<Confirm>(), "OnClickNo");
+		Label("UI/PanelConfirm/NoBtn/Text", "NON");
+		return confirm;
+	}
+
 	static void Activate()
 	{
 		foreach (GameObject r in roots) if (r.name != "Prefabs") r.SetActive(true);
@@ -100,6 +112,7 @@ public static class Scenes
 		Btn("UI/PanelMoreApps/CloseBtn", moreApps.GetComponent<TweenUIPosition>(), "PlayReverse");
 		Go("Push", typeof(MyParse_push), typeof(MyOneSignal));
 		Go("OBB", typeof(MyOBB));
+		ConfirmPopup();
 		Activate();
 	}
 
@@ -193,13 +206,7 @@ public static class Scenes
 		Btn("UI/PanelAlert/OkBtn", alert.GetComponent<Alert>(), "OnClickOk");
 		Label("UI/PanelAlert/OkBtn/Text", "OK");
 		h.AlertTextPopup = energie.AlertTextPopup = alert;
-		GameObject confirm = Popup("UI/PanelConfirm", typeof(Confirm));
-		Label("UI/PanelConfirm/Text", "");
-		Btn("UI/PanelConfirm/YesBtn", confirm.GetComponent<Confirm>(), "OnClickYes");
-		Label("UI/PanelConfirm/YesBtn/Text", "OUI");
-		Btn("UI/PanelConfirm/NoBtn", confirm.GetComponent<Confirm>(), "OnClickNo");
-		Label("UI/PanelConfirm/NoBtn/Text", "NON");
-		changeChapitre.ConfirmTextPopup = confirm;
+		changeChapitre.ConfirmTextPopup = ConfirmPopup();
 
 		// Early bird and bank
 		GameObject early = Popup("UI/PanelEarlyBirdPopup", typeof(Earlybird));

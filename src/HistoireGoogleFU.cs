@@ -310,9 +310,9 @@ public class HistoireGoogleFU : MonoBehaviour
             nextInProgress = true;
         }
 
-        // This return leaves nextInProgress true, so no later call to next goes through.
         if (ecran == null)
         {
+            nextInProgress = false;
             return;
         }
         else
@@ -355,10 +355,9 @@ public class HistoireGoogleFU : MonoBehaviour
         MyGameAnalytics.GetInstance().LogScreen("Story");
 
 		// The server reply for the next screen comes back through the energy decrease callback.
-		// The flag is cleared before the coroutine, so input is accepted again while the fades
-		// run.
+		// The flag stays set until nextCallback has loaded the new screen, so a tap during the
+		// fades spends nothing.
 		EnergieScript.Decrease((SD2)=>{
-            nextInProgress = false;
             StartCoroutine(nextCallback(SD2));
 		});
 	}
@@ -435,6 +434,7 @@ public class HistoireGoogleFU : MonoBehaviour
         }
 
         StartCoroutine(GainImage(ecran));
+        nextInProgress = false;
 	}
 
 	// =====================================================
@@ -1288,6 +1288,7 @@ public class HistoireGoogleFU : MonoBehaviour
 
             QTEList = new List<QTE>();
             QTEPid = 0;
+            timeInScreen = 0;
             if (ecran._QTE != string.Empty)
             {
                 string[] arrQTE = ecran._QTE.Split("|".ToCharArray());

@@ -65,6 +65,10 @@ public class MenuJobsTests : GameTest
 			Run("click UI/Menu/SoundBtn");
 			Assert.False(AudioListener.pause);
 			Assert.Equal("sound_on", At("UI/Menu/SoundBtn").GetComponent<Image>().sprite.name);
+			Run("pause"); // the player leaves the app
+			Assert.True(AudioListener.pause);
+			Run("resume");
+			Assert.False(AudioListener.pause);
 		}
 		finally { AudioListener.pause = false; }
 	}
@@ -261,18 +265,18 @@ public class MenuJobsTests : GameTest
 	public void Job31_AnalyticsScreenProgressAndPurchaseAmounts()
 	{
 		Load("Main", 0.5f);
-		GoogleAnalyticsV4.Screens.Clear();
-		GoogleAnalyticsV4.Transactions.Clear();
-		UnityAnalytics.CustomEvents.Clear();
-		UnityAnalytics.Transactions.Clear();
-		MyGameAnalytics.GetInstance().LogScreen("Album");
-		MyGameAnalytics.GetInstance().TrackProgress("Chapitre:2");
-		Assert.Equal(new[] { "Album", "Chapitre:2" }, GoogleAnalyticsV4.Screens);
-		Assert.Equal(new[] { "Progress Cat=Chapitre, SubCat=2" }, UnityAnalytics.CustomEvents);
+		Screen();
+		Run("click UI/InterfaceGUI/PnjTexte");
+		Run("click UI/InterfaceGUI/PnjTexte");
+		string s = Screen();
+		Assert.Contains("analytics: screen Story", s);
+		Assert.Contains("analytics: Progress Cat=Progress, SubCat=Otome-histoire1", s);
 		MyGameAnalytics.TrackPurchase("pack1", "EUR", 4.99f);
 		MyGameAnalytics.TrackPurchase("pack2", "EUR", 499f); // whole amounts are cents
-		Assert.Equal(new[] { "pack1 4.99 EUR", "pack2 4.99 EUR" }, UnityAnalytics.Transactions);
-		Assert.Contains("|pack1|", GoogleAnalyticsV4.Transactions[0]);
+		s = Screen();
+		Assert.Contains("analytics: purchase pack1 4.99 EUR", s);
+		Assert.Contains("analytics: purchase pack2 4.99 EUR", s);
+		Assert.Contains(GoogleAnalyticsV4.Transactions, t => t.Contains("|pack1|"));
 	}
 
 	[Fact]

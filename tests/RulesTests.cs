@@ -112,11 +112,13 @@ public class RulesTests : GameTest
 		Run("wait 2");
 		Assert.Equal(13, Me.Phrase);
 
-		Me.Phrase = 12;
-		Load("Main", 0.5f);
-		Run("wait 7");
+		// a second cutscene in the same session times its QTEs from its own start
+		HistoireGoogleFU.GetInstance().ClickOnQTE(12);
+		Run("wait 1.5");
+		Assert.True(At("UI/QTEBtn").activeSelf);
+		Run("wait 6");
 		Assert.Equal(14, Me.Phrase);
-		Assert.Equal(4, Me.Energie);
+		Assert.Equal(3, Me.Energie);
 	}
 
 	// Row 1/2/6 is "secret,8,x,>=,1".
@@ -198,6 +200,28 @@ public class RulesTests : GameTest
 		Assert.False(HistoireGoogleFU.GetInstance().nextInProgress);
 		Assert.Equal(1, Me.Phrase);
 		Me.Energie = 1;
+		Run("click " + Texte);
+		Assert.Equal(2, Me.Phrase);
+	}
+
+	// Row 1/1/15 ends the scene ("-1"): a 2 s fade before the next scene shows.
+	[Fact]
+	public void Next_LockedUntilTheNewScreenIsLoaded_FreedWhenThereIsNoScreen()
+	{
+		Me.Phrase = 15;
+		Load("Main");
+		Run("click " + Texte);
+		Run("click " + Texte);
+		Run("click " + Texte); // during the fade
+		Run("wait 3");
+		Assert.Equal(Server.StartEnergy - 1, Me.Energie);
+		Assert.Equal(new[] { 2, 1 }, new[] { Me.Scene, Me.Phrase });
+
+		HistoireGoogleFU h = HistoireGoogleFU.GetInstance();
+		HistoireDBRow row = h.ecran;
+		h.ecran = null;
+		h.ClickOnPnjTexte();
+		h.ecran = row;
 		Run("click " + Texte);
 		Assert.Equal(2, Me.Phrase);
 	}

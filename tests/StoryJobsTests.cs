@@ -335,6 +335,9 @@ public class StoryJobsTests : GameTest
 		Assert.Equal(Server.StartEnergy, c.MaxNrj);
 		Assert.True(c.abBanqueInit);
 		Assert.Equal("", c.abBanque); // cohort 1
+
+		Load("Accueil"); // the title screen checks too
+		Assert.Contains("UI/PanelConfirm/Text: Une nouvelle version du jeu est disponible. La télécharger ?", ScreenLater());
 	}
 
 	[Fact]
