@@ -68,12 +68,17 @@ public static class Program
 		return error;
 	}
 
-	// Frames for the given game time, then on until no server call is pending and what a reply
-	// slid in is in place (10 s at most).
+	// Frames for the given game time, each after the server has answered what the last one asked
+	// (so a reply takes one frame on every run), then on until no server call is pending and what a
+	// reply slid in is in place (10 s at most).
 	public static void Settle(float seconds)
 	{
-		for (float t = 0; t < seconds; t += FrameTime) EngineHost.Frame(FrameTime);
 		DateTime end = DateTime.Now.AddSeconds(10);
+		for (float t = 0; t < seconds; t += FrameTime)
+		{
+			while (EngineHost.PendingRequests > 0 && DateTime.Now < end) Thread.Sleep(1);
+			EngineHost.Frame(FrameTime);
+		}
 		int quiet = 0;
 		while (quiet < 12 && DateTime.Now < end)
 		{

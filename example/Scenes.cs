@@ -147,6 +147,7 @@ public static class Scenes
 		config.ViralPic = config.ViralPic.transform.parent.gameObject;
 		config.ViralPic.SetActive(false);
 
+		Go("GetTimeStamp", typeof(GetTimeStamp));
 		Go("GAv4", typeof(GoogleAnalyticsV4));
 		Go("Analytics", typeof(MyGameAnalytics));
 		Go("SoundManager", typeof(SoundManager));
@@ -210,9 +211,8 @@ public static class Scenes
 
 		// Early bird and bank
 		GameObject early = Popup("UI/PanelEarlyBirdPopup", typeof(Earlybird));
-		early.GetComponent<Earlybird>().secondesAvantFin = 600;
 		Label("UI/PanelEarlyBirdPopup/Text", "");
-		Go("UI/PanelEarlyBirdPopup/Timer", typeof(Text), typeof(TimerText)).GetComponent<TimerText>().secondesAvantFin = 600;
+		Go("UI/PanelEarlyBirdPopup/Timer/Text", typeof(Text), typeof(TimerText));
 		Btn("UI/PanelEarlyBirdPopup/BuyBtn", early.GetComponent<Earlybird>(), "Buy");
 		Btn("UI/PanelEarlyBirdPopup/CloseBtn", early.GetComponent<Earlybird>(), "Close");
 		energie.EarlyBirdPopup = early;

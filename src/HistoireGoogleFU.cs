@@ -1351,6 +1351,25 @@ public class HistoireGoogleFU : MonoBehaviour
 
             PnjNameUILabel.text = string.Empty;
 			PnjTimeUILabel.text = ReplaceTokensInString(H.GetRow("PHRASE_" + chapitre + "_" + scene + "_" + phrase)._TEXT);
+
+			// The end of the wait and the friends' objective are fixed the first time this screen
+			// shows, and kept for it across reloads.
+			string cleTime = "time_" + histoire + "_" + chapitre + "_" + scene + "_" + phrase;
+			TimeConsumingTimeStamp = MyPlayerPrefs.GetInt(cleTime + "_fin", 0);
+			if (TimeConsumingTimeStamp <= 0 && GetTimeStamp.GetInstance().GetLastServerTime() > 0)
+			{
+				TimeConsumingTimeStamp = GetTimeStamp.GetInstance().GetLastServerTime() + TimeConsumingTimeInHours * 3600;
+				MyPlayerPrefs.SetInt(cleTime + "_fin", TimeConsumingTimeStamp);
+			}
+			TimeConsumingNbFilleulObjective = MyPlayerPrefs.GetInt(cleTime + "_filleuls", TimeConsumingNbFilleul + TimeConsumingNbFilleulStep);
+			Joueur.GetInstance().GetNbFilleuls((SD2) => {
+				TimeConsumingNbFilleul = int.Parse(SD2["nb"]);
+				if (MyPlayerPrefs.GetInt(cleTime + "_filleuls", 0) == 0)
+				{
+					TimeConsumingNbFilleulObjective = TimeConsumingNbFilleul + TimeConsumingNbFilleulStep;
+					MyPlayerPrefs.SetInt(cleTime + "_filleuls", TimeConsumingNbFilleulObjective);
+				}
+			});
 		}else{
             if (ecran._TYPE.StartsWith("histoiresecrete"))
             {

@@ -234,31 +234,32 @@ public class MenuJobsTests : GameTest
 		Assert.Equal(8, cached.width);
 	}
 
+	// Row 1/2/4 is the "time" screen: 20 hours to wait, or 5 more friends.
 	[Fact]
 	public void Job30_CountdownsShowTimeLeftAndEnableButtons()
 	{
+		const string time = "UI/InterfaceGUI/PnjTime/";
+		Server.StartFriends = 2;
 		Me.Scene = 2;
-		Me.Phrase = 4; // the "time" screen
-		EngineHost.LoadScene("Main");
-		HistoireGoogleFU h = HistoireGoogleFU.GetInstance();
-		h.TimeConsumingNbFilleulObjective = 5;
-		h.TimeConsumingNbFilleul = 2;
-		Program.Settle(2);
-		Assert.Matches("^00:09:5[0-9]$", TextAt("UI/PanelEarlyBirdPopup/Timer"));
-		Button chrono = At("UI/InterfaceGUI/PnjTime/ChronoBtn").GetComponent<Button>();
-		h.TimeConsumingTimeStamp = GetTimeStamp.GetInstance().GetLastServerTime() + 2;
-		Run("wait 0.1");
-		Assert.Equal("00:00:01", TextAt("UI/InterfaceGUI/PnjTime/ChronoBtn/Text"));
-		Run("wait 2");
-		Assert.Equal(string.Empty, TextAt("UI/InterfaceGUI/PnjTime/ChronoBtn/Text"));
-		Assert.True(chrono.interactable);
+		Me.Phrase = 4;
+		Load("Main");
+		Assert.Matches("^19:59:5[0-9]$", TextAt(time + "ChronoBtn/Text"));
+		Assert.False(At(time + "ChronoBtn").GetComponent<Button>().interactable);
+		Assert.Equal("2/7 amis invités", TextAt(time + "FilleulBtn/Text"));
+		Assert.False(At(time + "FilleulBtn").GetComponent<Button>().interactable);
 
-		Button filleul = At("UI/InterfaceGUI/PnjTime/FilleulBtn").GetComponent<Button>();
-		Assert.Equal("2/5 amis invités", TextAt("UI/InterfaceGUI/PnjTime/FilleulBtn/Text"));
-		Assert.False(filleul.interactable);
-		h.TimeConsumingNbFilleul = 5;
-		Run("wait 0.1");
-		Assert.True(filleul.interactable);
+		// the end and the objective are kept for this screen in the next session
+		string key = "time_" + HistoireGoogleFU.GetInstance().histoire + "_1_2_4";
+		MyPlayerPrefs.SetInt(key + "_fin", GetTimeStamp.GetInstance().GetLastServerTime() + 5);
+		Me.Filleuls = 7;
+		Load("Main");
+		Assert.Matches("^00:00:0[1-4]$", TextAt(time + "ChronoBtn/Text"));
+		Assert.Equal("7/7 amis invités", TextAt(time + "FilleulBtn/Text"));
+		Assert.True(At(time + "FilleulBtn").GetComponent<Button>().interactable);
+		Run("wait 5");
+		Assert.Equal(string.Empty, TextAt(time + "ChronoBtn/Text"));
+		Run("click " + time + "ChronoBtn");
+		Assert.Equal(5, Me.Phrase);
 	}
 
 	[Fact]

@@ -205,33 +205,47 @@ public class StoryJobsTests : GameTest
 	[Fact]
 	public void Job11_OutOfEnergyAlertsThenEarlyBirdThenBankBuysUnpaid()
 	{
-		Me.Energie = 0;
+		// a player who never ran out is offered the bank with the server's packs
 		Load("Main");
-		Tap();
-		Tap();
-		Assert.Contains("UI/PanelAlert/Text: Tu n'as plus assez d'énergie pour continuer.", ScreenLater());
-		Run("click UI/PanelAlert/OkBtn");
-		Assert.Contains("UI/PanelEarlyBirdPopup/Text: 30 Énergie", Screen());
 		Billing.Store.Asked.Clear();
-		StringWriter log = new StringWriter();
-		TextWriter err = Console.Error;
-		Console.SetError(log);
-		try { Run("click UI/PanelEarlyBirdPopup/BuyBtn"); }
-		finally { Console.SetError(err); }
-		Assert.Equal(new[] { Config.GetInstance().inAppRoot + "earlybird" }, Billing.Store.Asked);
-		Assert.Contains("Banque: " + Config.GetInstance().inAppRoot + "earlybird n'a pas ete paye", log.ToString());
-		Assert.Equal(1, Me.Phrase);
-
-		// once the offer has run out, the bank with the server's packs
-		Run("click UI/PanelEarlyBirdPopup/CloseBtn");
-		Run("wait 600");
 		Run("click UI/EnergieBtn");
 		string s = Screen();
 		Assert.DoesNotContain("UI/PanelEarlyBirdPopup/Text", s);
 		Assert.Contains("UI/PanelBankPopup/Pack2/Text: 50 Énergie", s);
 		Assert.Contains("UI/PanelBankPopup/Pack7/Text: 1500 Énergie", s);
 		Run("click UI/PanelBankPopup/Pack2");
-		Assert.Equal(Config.GetInstance().inAppRoot + "energie2", Billing.Store.Asked[1]);
+		Assert.Equal(new[] { Config.GetInstance().inAppRoot + "energie2" }, Billing.Store.Asked);
+
+		// once out of energy, the early-bird offer runs
+		Me.Energie = 0;
+		Load("Main");
+		Tap();
+		Tap();
+		Assert.Contains("UI/PanelAlert/Text: Tu n'as plus assez d'énergie pour continuer.", ScreenLater());
+		Run("click UI/PanelAlert/OkBtn");
+		s = Screen();
+		Assert.Contains("UI/PanelEarlyBirdPopup/Text: 30 Énergie", s);
+		Assert.Matches("UI/PanelEarlyBirdPopup/Timer/Text: 00:09:5[0-9]", s);
+		StringWriter log = new StringWriter();
+		TextWriter err = Console.Error;
+		Console.SetError(log);
+		try { Run("click UI/PanelEarlyBirdPopup/BuyBtn"); }
+		finally { Console.SetError(err); }
+		Assert.Equal(Config.GetInstance().inAppRoot + "earlybird", Billing.Store.Asked[1]);
+		Assert.Contains("Banque: " + Config.GetInstance().inAppRoot + "earlybird n'a pas ete paye", log.ToString());
+		Assert.Equal(1, Me.Phrase);
+
+		// its end is kept: a reload goes on counting to it, and past it the bank is back
+		MyPlayerPrefs.SetInt("earlybird_fin", MyPlayerPrefs.GetInt("earlybird_fin", 0) - 590);
+		Load("Main");
+		Run("click UI/EnergieBtn");
+		Assert.Matches("UI/PanelEarlyBirdPopup/Timer/Text: 00:00:0[0-9]", Screen());
+		Run("click UI/PanelEarlyBirdPopup/CloseBtn");
+		Run("wait 10");
+		Run("click UI/EnergieBtn");
+		s = Screen();
+		Assert.DoesNotContain("UI/PanelEarlyBirdPopup/Text", s);
+		Assert.Contains("UI/PanelBankPopup/Pack2/Text: 50 Énergie", s);
 	}
 
 	[Fact]

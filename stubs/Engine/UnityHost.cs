@@ -516,8 +516,9 @@ namespace UnityEngine
             store.strings.Remove(key);
         }
 
-        public static void SetInt(string key, int value) { Remove(key); store.ints[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); store.strings[key] = value ?? string.Empty; Save(); }
+        // The file is written only when a value changes (the game rewrites its key list on every read).
+        public static void SetInt(string key, int value) { if (Data.ints.TryGetValue(key, out int old) && old == value) return; Remove(key); store.ints[key] = value; Save(); }
+        public static void SetString(string key, string value) { if (Data.strings.TryGetValue(key, out string old) && old == (value ?? string.Empty)) return; Remove(key); store.strings[key] = value ?? string.Empty; Save(); }
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static bool HasKey(string key) => Data.ints.ContainsKey(key) || store.strings.ContainsKey(key);

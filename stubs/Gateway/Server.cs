@@ -23,6 +23,8 @@ namespace Gateway
         public string VersionUrl;
         /// <summary>Daily energy of a player met for the first time (also max_nrj of the bank answer).</summary>
         public int StartEnergy;
+        /// <summary>Friends invited by a player met for the first time (they join on other devices).</summary>
+        public int StartFriends;
         /// <summary>Key of the hash check, Config.CryptoKey's default unless env GATEWAY_CRYPTO_KEY is set.</summary>
         public string CryptoKey;
         /// <summary>Where one line per request is written; null: silent.</summary>
@@ -65,7 +67,7 @@ namespace Gateway
         }
 
         /// <summary>Forgets every player and puts the settings back to their defaults (env GATEWAY_VERSION_OK=0,
-        /// GATEWAY_VERSION_URL and GATEWAY_START_ENERGY change them).</summary>
+        /// GATEWAY_VERSION_URL, GATEWAY_START_ENERGY and GATEWAY_FRIENDS change them).</summary>
         public void Reset()
         {
             lock (gate)
@@ -74,18 +76,19 @@ namespace Gateway
                 VersionOk = Environment.GetEnvironmentVariable("GATEWAY_VERSION_OK") != "0";
                 VersionUrl = Environment.GetEnvironmentVariable("GATEWAY_VERSION_URL") ?? DefaultVersionUrl;
                 StartEnergy = int.TryParse(Environment.GetEnvironmentVariable("GATEWAY_START_ENERGY"), out int e) ? e : DefaultStartEnergy;
+                StartFriends = int.TryParse(Environment.GetEnvironmentVariable("GATEWAY_FRIENDS"), out int f) ? f : 0;
                 CryptoKey = Environment.GetEnvironmentVariable("GATEWAY_CRYPTO_KEY") ?? DefaultCryptoKey;
             }
         }
 
-        /// <summary>The player kept for this user_id, made as a new player (1/1/1, StartEnergy) when unknown.</summary>
+        /// <summary>The player kept for this user_id, made as a new player (1/1/1, StartEnergy, StartFriends) when unknown.</summary>
         public Player GetPlayer(string userId)
         {
             lock (gate)
             {
                 if (!players.TryGetValue(userId, out Player p))
                 {
-                    p = new Player(userId, StartEnergy);
+                    p = new Player(userId, StartEnergy) { Filleuls = StartFriends };
                     players[userId] = p;
                 }
                 return p;
