@@ -176,7 +176,7 @@ public static class Program
 				if (image != null && image.sprite != null && Seen(t)) lines.Add(PathOf(t) + ": [" + (image.sprite.name != string.Empty ? image.sprite.name : image.sprite.texture.width + "x" + image.sprite.texture.height) + "]");
 				if (t.name == "Fader" && image.color.a > 0) lines.Add("fade: " + Mathf.RoundToInt(image.color.a * 100) + "% black");
 				SpriteRenderer sprite = t.GetComponent<SpriteRenderer>();
-				if (sprite != null && sprite.sprite != null) layers.Add(PathOf(t));
+				if (sprite != null && sprite.sprite != null) layers.Add(PathOf(t) + (t.localScale.x != 1f ? " x" + t.localScale.x : string.Empty));
 				AudioSource audio = t.GetComponent<AudioSource>();
 				if (audio != null && audio.isPlaying && audio.clip != null) sounds.Add(t.name + "(" + audio.clip.name + ")");
 			});

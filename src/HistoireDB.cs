@@ -34,6 +34,7 @@ public class HistoireDB
 		// Rows.
 		if (str != "{}") {
 			Rows.Clear();
+			arrKeys.Clear();
 		}
         for (var i = 0; i < maxRow; i++)
         {
@@ -254,7 +255,7 @@ public class HistoireDBRow
 
         // A missing or empty volume defaults to 1 (full volume). An explicit "0" stays 0 and mutes
         // that sound.
-        if (Node["sound1volume"] != null && Node["sound1volume"] != string.Empty)
+        if (Node["sound1volume"] != null && Node["sound1volume"].Value != string.Empty)
         {
             _SOUND1_VOLUME = Node["sound1volume"].AsFloat;
         }
@@ -263,7 +264,7 @@ public class HistoireDBRow
             _SOUND1_VOLUME = 1;
         }
 
-        if (Node["sound2volume"] != null && Node["sound2volume"] != string.Empty)
+        if (Node["sound2volume"] != null && Node["sound2volume"].Value != string.Empty)
         {
             _SOUND2_VOLUME = Node["sound2volume"].AsFloat;
         }
@@ -272,7 +273,7 @@ public class HistoireDBRow
             _SOUND2_VOLUME = 1;
         }
 
-        if (Node["sound3volume"] != null && Node["sound3volume"] != string.Empty)
+        if (Node["sound3volume"] != null && Node["sound3volume"].Value != string.Empty)
         {
             _SOUND3_VOLUME = Node["sound3volume"].AsFloat;
         }
@@ -281,7 +282,7 @@ public class HistoireDBRow
             _SOUND3_VOLUME = 1;
         }
 
-        if (Node["sound4volume"] != null && Node["sound4volume"] != string.Empty)
+        if (Node["sound4volume"] != null && Node["sound4volume"].Value != string.Empty)
         {
             _SOUND4_VOLUME = Node["sound4volume"].AsFloat;
         }

@@ -64,11 +64,13 @@ public class LoadTextureFromStreamingAssets : MonoBehaviour {
             WWW www = new WWW(filePath);
             yield return www;
 
+            Object.Destroy(tex);
             tex = www.texture;
             go.GetComponent<SpriteRenderer>().sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             go.transform.localScale = new Vector3(2f, 2f, 1f);
 
-            SaveTextureToFile(tex, cacheFile);
+            // A failed load shows the error picture but is not cached, so the next load tries again.
+            if (string.IsNullOrEmpty(www.error)) SaveTextureToFile(tex, cacheFile);
         }
     }
 
@@ -84,7 +86,10 @@ public class LoadTextureFromStreamingAssets : MonoBehaviour {
         // The 1x1 size is only initial; LoadImage resizes the texture to the decoded picture.
         Texture2D texture = new Texture2D(1, 1);
         texture.LoadImage(bytes);
+        Object.Destroy(tex);
+        tex = texture;
         go.GetComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        go.transform.localScale = new Vector3(2f, 2f, 1f);
     }
 
     void OnDestroy()

@@ -25,8 +25,8 @@ public class MyIronSource : MonoBehaviour
         string ID = UniqueId.GetUniqueId();
         string key = string.Empty;
 
-        // The Android key is always used, whatever the platform.
-        key = AndroidKey;
+        // The iOS key on iOS, the Android key everywhere else.
+        key = Application.platform == RuntimePlatform.IPhonePlayer ? iOSKey : AndroidKey;
 
         // Handlers are attached before initRewardedVideo so that init events raised during start
         // are not missed.

@@ -34,7 +34,7 @@ public class Screenshot : MonoBehaviour {
     public string[] ToShow;
 
 
-    void Start()
+    void Awake()
     {
         Instance = this;
         Translator = i18n.GetInstance();
@@ -75,6 +75,7 @@ public class Screenshot : MonoBehaviour {
         Debug.Log("execute screen");
         if (!screenInProgress)
         {
+            viralpic = true;
             MyGameAnalytics.GetInstance().TrackProgress("Screenshot");
             StartCoroutine(screenAndShareAndroid(texte));
             screenInProgress = true;

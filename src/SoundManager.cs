@@ -124,15 +124,15 @@ public class SoundManager : MonoBehaviour
         if (!playgingAudiosources.Contains(GOSound))
         {
             audioSource.Stop();
+            // A stopped source is left at volume 1; SoundFadeIn restarts from 0 anyway. A source
+            // asked to play again keeps the volume its new fade-in or adjustment gives it.
+            audioSource.volume = 1;
         }
         if (dyingAudiosources.Contains(GOSound))
         {
             dyingAudiosources.Remove(GOSound);
             audioSource.Stop();
         }
-        
-        // The volume is left at 1 after every fade-out. SoundFadeIn restarts from 0 anyway.
-        audioSource.volume = 1;
         yield return 1;
     }
 }

@@ -134,10 +134,10 @@ public class Support : MonoBehaviour
                 }
                 // Completes the loop: down from CloseBtn selects the first question.
                 nav = SupportPopup.transform.Find("CloseBtn").gameObject.GetComponent<Button>().navigation;
-                nav.selectOnDown = btnList[0].GetComponent<Button>();
+                nav.selectOnDown = length > 0 ? btnList[0].GetComponent<Button>() : null;
                 SupportPopup.transform.Find("CloseBtn").gameObject.GetComponent<Button>().navigation = nav;
 
-                EventSystem.current.SetSelectedGameObject(btnList[0]);
+                EventSystem.current.SetSelectedGameObject(length > 0 ? btnList[0] : null);
 
                 OpenPopup();
             }

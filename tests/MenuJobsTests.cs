@@ -45,6 +45,13 @@ public class MenuJobsTests : GameTest
 		string text = "Regarde où j'en suis dans mon histoire !";
 		Assert.Equal(new[] { "Check this out!|" + text + "|" + text + "|" + png }, Prime31.EtceteraAndroid.Shared);
 		Assert.True(At("UI/MenuBtn").activeSelf);
+		// A capture without the viral picture does not take it from the next one.
+		Run("wait 2");
+		At("Screenshot").GetComponent<Screenshot>().ExecuteNoViralPic();
+		Run("wait 2.5");
+		At("UI/Menu/ScreenshotBtn").GetComponent<Button>().onClick.Invoke();
+		EngineHost.Frame(Program.FrameTime);
+		Assert.True(At("UI/ViralPic").activeSelf);
 	}
 
 	[Fact]
@@ -156,6 +163,16 @@ public class MenuJobsTests : GameTest
 		Supersonic.Agent.showRewardedVideo("DefaultRewardedVideo");
 		Assert.Equal(turns + 3, MiniGame.GetInstance().turnNumber);
 		Assert.Equal(turns + 3, PlayerPrefs.GetInt("minigame_turns"));
+		// On iOS the ads start with the iOS key.
+		try
+		{
+			Application.platform = RuntimePlatform.IPhonePlayer;
+			EngineHost.LoadScene("Main");
+			At("IronSource").GetComponent<MyIronSource>().iOSKey = "ios-key";
+			Program.Settle(0.5f);
+			Assert.StartsWith("initRewardedVideo ios-key ", Supersonic.Calls.Last());
+		}
+		finally { Application.platform = RuntimePlatform.Android; }
 	}
 
 	[Fact]
@@ -226,12 +243,19 @@ public class MenuJobsTests : GameTest
 		File.WriteAllBytes(cache, new Texture2D(3, 5).EncodeToJPG());
 		Load("Accueil", 0.5f);
 		Assert.Equal(3, At("Picture").GetComponent<SpriteRenderer>().sprite.texture.width);
+		Assert.Equal(2f, At("Picture").transform.localScale.x); // same size as a first load
 		At("Picture").GetComponent<LoadTextureFromStreamingAssets>().Refresh("picture.png", true);
 		Run("wait 0.1");
 		Assert.Equal(8, At("Picture").GetComponent<SpriteRenderer>().sprite.texture.width);
 		Texture2D cached = new Texture2D(1, 1);
 		cached.LoadImage(File.ReadAllBytes(cache));
 		Assert.Equal(8, cached.width);
+		// A missing picture shows the error picture but leaves nothing in the cache.
+		string missing = Path.Combine(Application.persistentDataPath, "missing.png.bytes");
+		File.Delete(missing);
+		At("Picture").GetComponent<LoadTextureFromStreamingAssets>().Refresh("missing.png", false);
+		Run("wait 0.1");
+		Assert.False(File.Exists(missing));
 	}
 
 	// Row 1/2/4 is the "time" screen: 20 hours to wait, or 5 more friends.
