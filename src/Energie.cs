@@ -59,24 +59,24 @@ public class Energie : MonoBehaviour
     /// </summary>
     public void Decrease(CallbackEventHandler C)
     {
-        GetWWWCrypt f = GetWWWCrypt.GetInstance();
-        SortedDictionary<string, string> p = new SortedDictionary<string, string>();
+        GetWWWCrypt W = GetWWWCrypt.GetInstance();
+        SortedDictionary<string, string> parameters = new SortedDictionary<string, string>();
 
-        p.Add("histoire", HistoireGoogleFU.GetInstance().histoire.ToString());
-        p.Add("chapitre", HistoireGoogleFU.GetInstance().chapitre.ToString());
-        p.Add("scene", HistoireGoogleFU.GetInstance().scene.ToString());
-        p.Add("phrase", HistoireGoogleFU.GetInstance().phrase.ToString());
-        p.Add("next", HistoireGoogleFU.GetInstance().ecran._NEXT);
-        p.Add("langue", i18n.GetInstance().GetLangue());
+        parameters.Add("histoire", HistoireGoogleFU.GetInstance().histoire.ToString());
+        parameters.Add("chapitre", HistoireGoogleFU.GetInstance().chapitre.ToString());
+        parameters.Add("scene", HistoireGoogleFU.GetInstance().scene.ToString());
+        parameters.Add("phrase", HistoireGoogleFU.GetInstance().phrase.ToString());
+        parameters.Add("next", HistoireGoogleFU.GetInstance().ecran._NEXT);
+        parameters.Add("langue", i18n.GetInstance().GetLangue());
         
         // Reads the per-chapter influence, with key "influence_<histoire>_chapitre_<chapitre>".
         // For histoire 3 and chapter 2 that is "influence_3_chapitre_2", and it defaults to 0 if
         // never stored.
         int influence = MyPlayerPrefs.GetInt("influence_" + HistoireGoogleFU.GetInstance().histoire + "_chapitre_" + HistoireGoogleFU.GetInstance().chapitre, 0);
-        p.Add("influence", influence.ToString());
+        parameters.Add("influence", influence.ToString());
 
         Loader.SetActive(true);
-        f.POST(urlSpendEnergie, p, (SortedDictionary<string, string> SD2) =>
+        W.POST(urlSpendEnergie, parameters, (SortedDictionary<string, string> SD2) =>
         {
             Loader.SetActive(false);
             if (SD2["ok"] == "1")

@@ -719,8 +719,8 @@ public class HistoireGoogleFU : MonoBehaviour
             hashImagesGains[name] = 1;
 
             GameObject go = GainImagePopup.transform.Find("Image").gameObject;
-            Sprite tex = Resources.Load("GAIN/" + name, typeof(Sprite)) as Sprite;
-            go.GetComponent<Image>().sprite = tex;
+            Sprite sprite = Resources.Load("GAIN/" + name, typeof(Sprite)) as Sprite;
+            go.GetComponent<Image>().sprite = sprite;
 
             GainImagePopup.SetActive(true);
             GainImagePopup.GetComponent<TweenUIPosition>().PlayForward();
@@ -1374,9 +1374,9 @@ public class HistoireGoogleFU : MonoBehaviour
             if (ecran._TYPE.StartsWith("histoiresecrete"))
             {
                 string[] PopupSecret = ecran._TYPE.Split(",".ToCharArray());
-                int SecretAlreadyPlaye = MyPlayerPrefs.GetInt("chapitre-" + PopupSecret[1], 0);
+                int SecretAlreadyPlayed = MyPlayerPrefs.GetInt("chapitre-" + PopupSecret[1], 0);
 
-                if (SecretAlreadyPlaye == 0)
+                if (SecretAlreadyPlayed == 0)
                 {
                     PopupSecretGO.GetComponent<TweenUIPosition>().PlayForward();
                     PopupSecretGO.transform.Find("SecretStoryButton").GetComponent<SecretStoryBtn>().histoireFile = PopupSecret[1];

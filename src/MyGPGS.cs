@@ -16,7 +16,7 @@ public class MyGPGS : MonoBehaviour {
     public CallbackEventHandler callback;
 
     public bool SilentLoginMaybeAvailable = false;
-    private bool bAlready=false;
+    private bool bPlayerStatsRequested=false;
     string urlPlayerStats = "gateway.php?action=playerStats";
     public bool authed=true;
 
@@ -192,8 +192,9 @@ public class MyGPGS : MonoBehaviour {
 
     public void Update()
     {
-        // bAlready limits the stats request to once per run, on the first signed-in frame.
-        if(PlayGamesPlatform.Instance.localUser.authenticated && bAlready == false)
+        // bPlayerStatsRequested limits the stats request to once per run, on the first signed-in
+        // frame.
+        if(PlayGamesPlatform.Instance.localUser.authenticated && bPlayerStatsRequested == false)
         {
             PlayerStats();
             Debug.Log("GPGS XXX authenticated");
@@ -225,7 +226,7 @@ public class MyGPGS : MonoBehaviour {
         });
         // Set when the request starts, not in its callback, so Update does not request again while
         // it is pending.
-        bAlready=true;
+        bPlayerStatsRequested=true;
     }
 
 }

@@ -61,14 +61,14 @@ public class MyParse_push : MonoBehaviour
             if (regID != null && regID != string.Empty)
             {
                 tokenSent = true;
-                RegisterPushOnOnDB("android", regID);
+                RegisterPushOnDB("android", regID);
             }
         }
     }
 
-    public void RegisterPushOnOnDB(string platform, string token)
+    public void RegisterPushOnDB(string platform, string token)
     {
-        Debug.LogWarning("RegisterPushOnOnDB " + platform + " " + token);
+        Debug.LogWarning("RegisterPushOnDB " + platform + " " + token);
 
         GetWWWCrypt getWWW = GetWWWCrypt.GetInstance();
         SortedDictionary<string, string> SD = new SortedDictionary<string, string>();

@@ -18,9 +18,9 @@ public class MyPlayerPrefs
 	{
 		// "keylist" holds comma-separated "key|type" entries, such as "chapitre|int,lang|string".
 		// An empty list yields one empty entry.
-		string[] keyLis = PlayerPrefs.GetString ("keylist", string.Empty).Split(","[0]);
+		string[] keyEntries = PlayerPrefs.GetString ("keylist", string.Empty).Split(","[0]);
 		
-		foreach(string k in keyLis)
+		foreach(string k in keyEntries)
 		{
 			KeyList.Add(k);
 		}

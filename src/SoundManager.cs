@@ -7,15 +7,15 @@ public class SoundManager : MonoBehaviour
 {
 	static SoundManager Instance;
     /// <summary>
-    /// Static so the static API can use them. A sound object is in playgingAudiosources while it
+    /// Static so the static API can use them. A sound object is in playingAudiosources while it
     /// should keep playing and in dyingAudiosources while it is fading out to a stop.
     /// </summary>
-    static List<GameObject> playgingAudiosources;
+    static List<GameObject> playingAudiosources;
     static List<GameObject> dyingAudiosources;
 
     void Awake() {
         // Awake resets both lists and the instance. Any call before Awake fails on null.
-        playgingAudiosources = new List<GameObject>();
+        playingAudiosources = new List<GameObject>();
         dyingAudiosources = new List<GameObject>();
         Instance = this;
         
@@ -26,7 +26,7 @@ public class SoundManager : MonoBehaviour
     }
     public static void StopSound(GameObject GOSound)
     {
-        playgingAudiosources.Remove(GOSound);
+        playingAudiosources.Remove(GOSound);
         if (!dyingAudiosources.Contains(GOSound))
         {
             dyingAudiosources.Add(GOSound);
@@ -39,9 +39,9 @@ public class SoundManager : MonoBehaviour
         // An empty name means "silence this object". Anything else means it should play.
         if(newSound != string.Empty)
         {
-            if (!playgingAudiosources.Contains(SoundGO))
+            if (!playingAudiosources.Contains(SoundGO))
             {
-                playgingAudiosources.Add(SoundGO);
+                playingAudiosources.Add(SoundGO);
             }
             // Moving the object back from dying to playing makes a running SoundFadeOut break out
             // without stopping the source.
@@ -62,7 +62,7 @@ public class SoundManager : MonoBehaviour
         }
         else
         {
-            playgingAudiosources.Remove(SoundGO);
+            playingAudiosources.Remove(SoundGO);
             
             // An object already fading out is not faded out a second time.
             if (!dyingAudiosources.Contains(SoundGO))
@@ -111,7 +111,7 @@ public class SoundManager : MonoBehaviour
 		float volume = audioSource.volume;
 		while (volume > 0) {
             // Stops fading as soon as the object is asked to play again.
-            if (playgingAudiosources.Contains(GOSound))
+            if (playingAudiosources.Contains(GOSound))
             {
                 break;
             }
@@ -121,7 +121,7 @@ public class SoundManager : MonoBehaviour
 			audioSource.volume = volume;
 			yield return null;
 		}
-        if (!playgingAudiosources.Contains(GOSound))
+        if (!playingAudiosources.Contains(GOSound))
         {
             audioSource.Stop();
             // A stopped source is left at volume 1; SoundFadeIn restarts from 0 anyway. A source

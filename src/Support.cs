@@ -69,7 +69,7 @@ public class Support : MonoBehaviour
      */
 	private void Populate()
 	{
-        GetWWWCrypt gui = GetWWWCrypt.GetInstance();
+        GetWWWCrypt W = GetWWWCrypt.GetInstance();
 
         SortedDictionary<string, string> Dpost = new SortedDictionary<string, string>();
 
@@ -80,7 +80,7 @@ public class Support : MonoBehaviour
         // The success callback expects a "faq" entry holding a JSON array of objects with q
         // (question), r (answer) and act (action code). The failure callback is empty, so on error
         // the popup does not open.
-        gui.POST(urlFAQ, Dpost, (
+        W.POST(urlFAQ, Dpost, (
             (SortedDictionary<string, string> SD2) =>
             {
                 var N = SimpleJSON.JSON.Parse(SD2["faq"]);

@@ -13,19 +13,19 @@ public class SwitchBackgroundImage : MonoBehaviour
     public float ChangedAlpha = 1f;
 
     public void Toggle(){
-		Image Image = this.GetComponent<UnityEngine.UI.Image>();
+		Image image = this.GetComponent<UnityEngine.UI.Image>();
         // Color is a struct. The copy is edited and then written back.
-        Color color = Image.color;
+        Color color = image.color;
 		if (Changed) {            
-            Image.sprite = DefaultImage;
+            image.sprite = DefaultImage;
             color.a = DefaultAlpha;
         }
 		else
         {
-            Image.sprite = ChangedImage;
+            image.sprite = ChangedImage;
             color.a = ChangedAlpha;
         }
-		Image.color = color;
+		image.color = color;
 		Changed = !Changed;
 	}
 }

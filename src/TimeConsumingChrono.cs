@@ -60,8 +60,8 @@ public class TimeConsumingFilleul : MonoBehaviour {
         // The parent button is enabled once the count reaches the objective. It is never disabled
         // here.
         int nbFilleul = HistoireGoogleFU.GetInstance().TimeConsumingNbFilleul;
-        int nbFilleulObjecti = HistoireGoogleFU.GetInstance().TimeConsumingNbFilleulObjective;
-        if ( nbFilleul>= nbFilleulObjecti)
+        int nbFilleulObjective = HistoireGoogleFU.GetInstance().TimeConsumingNbFilleulObjective;
+        if ( nbFilleul>= nbFilleulObjective)
         {
             this.gameObject.transform.parent.gameObject.GetComponent<Button>().interactable = true;
         }
@@ -69,7 +69,7 @@ public class TimeConsumingFilleul : MonoBehaviour {
         // {X} is the current count and {Y} the objective. For example, 2 of 5 fills the translated
         // template with 2 and 5.
         CompteurFilleul = CompteurFilleul.Replace("{X}", nbFilleul.ToString());
-        CompteurFilleul = CompteurFilleul.Replace("{Y}", nbFilleulObjecti.ToString());
+        CompteurFilleul = CompteurFilleul.Replace("{Y}", nbFilleulObjective.ToString());
         this.gameObject.GetComponent<Text>().text = CompteurFilleul;
     }
 

@@ -13,12 +13,12 @@ public class Token : MonoBehaviour {
 		if (Config.GetInstance().saveServer == false)
 			return;
 
-		GetWWWCrypt GetWWWCrypt = GetWWWCrypt.GetInstance();
+		GetWWWCrypt W = GetWWWCrypt.GetInstance();
 		SortedDictionary<string, string> SD = new System.Collections.Generic.SortedDictionary<string, string>();
 		SD.Add("token_name", tokenName);
 		SD.Add("token_value", tokenValue);
 		// The reply and any failure are both ignored.
-		GetWWWCrypt.POST(urlSave, SD,delegate(SortedDictionary<string, string> SD2){
+		W.POST(urlSave, SD,delegate(SortedDictionary<string, string> SD2){
 		},
 			delegate(){
 			// perdu
@@ -36,9 +36,9 @@ public class Token : MonoBehaviour {
 		if (Config.GetInstance().saveServer == false)
 			return;
 
-		GetWWWCrypt GetWWWCrypt = GetWWWCrypt.GetInstance();
+		GetWWWCrypt W = GetWWWCrypt.GetInstance();
 		SortedDictionary<string, string> SD = new System.Collections.Generic.SortedDictionary<string, string>();
-		GetWWWCrypt.POST(urlGetAll, SD,callback,
+		W.POST(urlGetAll, SD,callback,
 			delegate(){
 			// perdu
 		});
