@@ -64,7 +64,7 @@ public class Album : MonoBehaviour {
 			// A main-story picture is kept if its chapter is within ChapitreMax, or if it is 12 or
 			// lower. The first twelve chapters are therefore always listed.
 			if(result["images"][i]["chapitre"].AsInt <= Config.GetInstance().ChapitreMax || result["images"][i]["chapitre"].AsInt <= 12)
-				ImagesDebloquables.Add(result["images"][i]["name"].Value.ToString(), result["images"][i]["chapitre"].AsInt);
+				ImagesDebloquables.Add(result["images"][i]["name"].Value, result["images"][i]["chapitre"].AsInt);
 		}
 		// Pictures from the fallback story are all added with no chapter filter. Dictionary.Add
 		// throws on a duplicate key, so names must be unique across both files.
@@ -75,7 +75,7 @@ public class Album : MonoBehaviour {
 			result = JSON.Parse(histoire_json);
 			for(int i=0;i<result["images"].Count;i++){
 				// Same rule as above: a name already taken by the main story makes this Add throw.
-				ImagesDebloquables.Add(result["images"][i]["name"].Value.ToString(), result["images"][i]["chapitre"].AsInt);
+				ImagesDebloquables.Add(result["images"][i]["name"].Value, result["images"][i]["chapitre"].AsInt);
 			}
 		}
 	}
@@ -151,7 +151,7 @@ public class Album : MonoBehaviour {
 				myDesc = HGFInstance.hashImagesGainsConditionDesc[myImg];
 			}
 
-			item = GameObject.Instantiate(prefabItemAlbum) as GameObject;
+			item = GameObject.Instantiate(prefabItemAlbum);
 			GameObject image = item.transform.Find("Image").gameObject;
 			image.GetComponent<Image>().sprite = S;
 			item.transform.Find("Title").GetComponent<Text>().text = myTitle;
@@ -166,7 +166,7 @@ public class Album : MonoBehaviour {
 
 		}
 
-		InstanceAlbumViralGO = GameObject.Instantiate(prefabAlbumViral) as GameObject;
+		InstanceAlbumViralGO = GameObject.Instantiate(prefabAlbumViral);
 		InstanceAlbumViralGO.transform.parent = AlbumPopupGrid.transform;
 		InstanceAlbumViralGO.transform.localScale = Vector3.one;
 

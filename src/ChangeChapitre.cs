@@ -108,7 +108,7 @@ public class ChangeChapitre : MonoBehaviour {
 		//Chap dispos
 		for (int i = 1; i <= chapitre; ++i) {
 
-			item = GameObject.Instantiate( prefabChoixChapitreBtn ) as GameObject;
+			item = GameObject.Instantiate( prefabChoixChapitreBtn );
 
 			item.GetComponentInChildren<Text>().text = ChapitreTitre(i);
 			item.GetComponent<ChangeChapitreBtn>().chapter = i;
@@ -154,7 +154,7 @@ public class ChangeChapitre : MonoBehaviour {
 		//Chap pas encore dispos
 		for (int i = chapitre+1; i <= Config.GetInstance().ChapitreMax; ++i) {
 			
-			item = GameObject.Instantiate( prefabChoixChapitreBtn ) as GameObject;
+			item = GameObject.Instantiate( prefabChoixChapitreBtn );
 			
 			item.GetComponentInChildren<Text>().text = ChapitreTitre(i);
 			item.GetComponent<ChangeChapitreBtn>().chapter = i;

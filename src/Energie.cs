@@ -62,7 +62,7 @@ public class Energie : MonoBehaviour
         GetWWWCrypt W = GetWWWCrypt.GetInstance();
         SortedDictionary<string, string> parameters = new SortedDictionary<string, string>();
 
-        parameters.Add("histoire", HistoireGoogleFU.GetInstance().histoire.ToString());
+        parameters.Add("histoire", HistoireGoogleFU.GetInstance().histoire);
         parameters.Add("chapitre", HistoireGoogleFU.GetInstance().chapitre.ToString());
         parameters.Add("scene", HistoireGoogleFU.GetInstance().scene.ToString());
         parameters.Add("phrase", HistoireGoogleFU.GetInstance().phrase.ToString());

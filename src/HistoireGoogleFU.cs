@@ -816,7 +816,7 @@ public class HistoireGoogleFU : MonoBehaviour
 
         foreach (string k in T.Keys)
         {
-            hashTokens[k] = T[k].Value.ToString();
+            hashTokens[k] = T[k].Value;
         }
     }
 

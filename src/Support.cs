@@ -97,7 +97,7 @@ public class Support : MonoBehaviour
                     actions[i] = N[i]["act"];
                     go = Instantiate(prefabChoixQuestion);
                     // repId is the row's index into the questions, reponses and actions arrays.
-                    go.gameObject.GetComponent<SupportViewReponse>().repId = i;
+                    go.GetComponent<SupportViewReponse>().repId = i;
                     go.transform.Find("Question").GetComponent<Text>().text = questions[i];
                     // Setting parent directly keeps the world scale, so the local scale is reset
                     // to 1 right after.

@@ -14,7 +14,7 @@ public class Token : MonoBehaviour {
 			return;
 
 		GetWWWCrypt W = GetWWWCrypt.GetInstance();
-		SortedDictionary<string, string> SD = new System.Collections.Generic.SortedDictionary<string, string>();
+		SortedDictionary<string, string> SD = new SortedDictionary<string, string>();
 		SD.Add("token_name", tokenName);
 		SD.Add("token_value", tokenValue);
 		// The reply and any failure are both ignored.
@@ -37,7 +37,7 @@ public class Token : MonoBehaviour {
 			return;
 
 		GetWWWCrypt W = GetWWWCrypt.GetInstance();
-		SortedDictionary<string, string> SD = new System.Collections.Generic.SortedDictionary<string, string>();
+		SortedDictionary<string, string> SD = new SortedDictionary<string, string>();
 		W.POST(urlGetAll, SD,callback,
 			delegate(){
 			// perdu
