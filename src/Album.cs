@@ -267,10 +267,9 @@ public class Album : MonoBehaviour {
 	}
 
 	public void CallbackGetImageGain(SortedDictionary<string, string> SD2) {
-		string ImagesGainsJSON = SD2["image"];
 		// The server value is a comma-separated list of names, e.g. "a,b" marks both a and b as
 		// unlocked.
-		string[] ImagesGainsTab = ImagesGainsJSON.Split(","[0]);
+		string[] ImagesGainsTab = SD2["image"].Split(","[0]);
 		for(int i=0; i<ImagesGainsTab.Length; ++i){
 			HGFInstance.hashImagesGains[ImagesGainsTab[i]] = 1;
 			MyPlayerPrefs.SetInt("imagegain_"+ImagesGainsTab[i],1);	

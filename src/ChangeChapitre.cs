@@ -121,7 +121,6 @@ public class ChangeChapitre : MonoBehaviour {
 		}
 
 		Navigation nav;
-		nav = new Navigation();
 		// Buttons are laid out in two columns. Up and down step by 2, left and right by 1, and the
 		// first row goes up to the close button. For example, chapter 5 goes up to 3 and down to
 		// 7.

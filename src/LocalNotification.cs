@@ -22,8 +22,7 @@ public class LocalNotification : MonoBehaviour
         notification.sound = true;
         notification.vibrate = true;
         
-        int ts= Prime31.EtceteraAndroid.scheduleNotification( notification );
-        return ts;
+        return Prime31.EtceteraAndroid.scheduleNotification( notification );
 	}
 
     public static void LocalSheduleGroup(int sec, string msg, bool sound, int badges)

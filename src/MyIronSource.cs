@@ -23,10 +23,8 @@ public class MyIronSource : MonoBehaviour
         Supersonic.Agent.start();
 
         string ID = UniqueId.GetUniqueId();
-        string key = string.Empty;
-
         // The iOS key on iOS, the Android key everywhere else.
-        key = Application.platform == RuntimePlatform.IPhonePlayer ? iOSKey : AndroidKey;
+        string key = Application.platform == RuntimePlatform.IPhonePlayer ? iOSKey : AndroidKey;
 
         // Handlers are attached before initRewardedVideo so that init events raised during start
         // are not missed.

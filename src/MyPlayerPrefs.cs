@@ -33,8 +33,7 @@ public class MyPlayerPrefs
 		KeyList.Remove (key + "|" +type);
 		string[] lis = new string[KeyList.Count];
 		KeyList.CopyTo (lis);
-		string liste = string.Join (",", lis);
-		PlayerPrefs.SetString ("keylist", liste);
+		PlayerPrefs.SetString ("keylist", string.Join (",", lis));
 
 		// Values live in ObscuredPrefs or plain PlayerPrefs depending on cryptageActif. A value
 		// written under one mode is not seen under the other.
@@ -53,8 +52,7 @@ public class MyPlayerPrefs
 		KeyList.Add (k+"|"+type);
 		string[] lis = new string[KeyList.Count];
 		KeyList.CopyTo (lis);
-		string liste = string.Join (",", lis);
-		PlayerPrefs.SetString ("keylist", liste);
+		PlayerPrefs.SetString ("keylist", string.Join (",", lis));
 	}
 	
 	public static int GetInt(string key, int val)

@@ -141,10 +141,7 @@ public class Screenshot : MonoBehaviour {
         ShowAfterHideGO();
         yield return new WaitForSeconds(secondsBetweenScreen);
         OpenInFileBrowser.Open(path);
-        string url = string.Empty;
-       
-
-        url = "mailto:?";
+        string url = "mailto:?";
         url += "subject=&";
         // EscapeURL encodes spaces as '+', which mail clients show literally in a mailto body.
         // Replacing them with %20 keeps the spaces.

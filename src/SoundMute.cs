@@ -11,7 +11,7 @@ public class SoundMute : MonoBehaviour
         // Stored as an int: 1 means muted, and anything else means sound on.
         int flag = MyPlayerPrefs.GetInt("sound_mute", 0);
 
-        bmute = (flag == 1) ? true : false;
+        bmute = flag == 1;
         SoundCheck();
     }
 

@@ -106,8 +106,7 @@ public class Support : MonoBehaviour
                     btnList[i] = go.transform.Find("Btn").gameObject;
                 }
                 //Fabrication d'une navigation verticale
-                UnityEngine.UI.Navigation nav;
-                nav = new UnityEngine.UI.Navigation();
+                Navigation nav;
                 ColorBlock cb;
                 for (int i = 0; i < length; i++)
                 {

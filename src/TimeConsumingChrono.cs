@@ -39,8 +39,7 @@ public class TimeConsumingChrono:MonoBehaviour{
                 gameObject.transform.parent.GetComponent<Button>().colors = cb;
                 return;
 			}
-			string TimeToDisplay = ReadableTime.SecondesToReadableTime(secondesAvantFin.Value);
-			this.gameObject.GetComponent<Text>().text = TimeToDisplay;
+			this.gameObject.GetComponent<Text>().text = ReadableTime.SecondesToReadableTime(secondesAvantFin.Value);
 		}
 		
 	}

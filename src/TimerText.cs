@@ -18,9 +18,7 @@ public class TimerText : MonoBehaviour {
         }
 
  
-        string TimeToDisplay = ReadableTime.SecondesToReadableTime(secondesAvantFin);
-        
-        GetComponent<Text>().text = TimeToDisplay;
+        GetComponent<Text>().text = ReadableTime.SecondesToReadableTime(secondesAvantFin);
     }
 
 

@@ -11,9 +11,7 @@ public class TransfertCompte : MonoBehaviour {
 
     public void AutoEmail()
 	{
-		string URL = string.Empty;
-
-		URL = "mailto:?";
+		string URL = "mailto:?";
 		URL += "subject="+Config.GetInstance().AppName+"&";
 		// In the body, %20 stands for a space and %0a ends a line. Only spaces in the translated
 		// label are replaced; the app name and bundle go in as they are.
